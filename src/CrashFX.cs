@@ -1,0 +1,14 @@
+using System;
+using UnityEngine;
+
+public class CrashFX : MonoBehaviour
+{
+    public AudioClip[] sounds;
+
+    void Awake()
+    {
+        GetComponent<AudioSource>().clip = sounds[UnityEngine.Random.Range(0,sounds.Length)];
+        GetComponent<AudioSource>().Play();
+        Destroy(gameObject, 3);
+    }
+}
