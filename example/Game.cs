@@ -106,9 +106,13 @@ public static class Game
 
     static string PathOf(GameObject o) => o.transform.parent == null ? o.name : PathOf(o.transform.parent.gameObject) + "/" + o.name;
 
-    static GameObject Find(string name) =>
-        Engine.Objects.Where(o => o.name == name).OrderBy(o => !o.activeInHierarchy).FirstOrDefault()
-        ?? throw new ArgumentException("no object " + name);
+    /// <summary>The object of that name or path end ("CarsMenu/price"), the active first; "name#2" is the second.</summary>
+    public static GameObject Find(string name)
+    {
+        string[] n = name.Split('#');
+        return Engine.Objects.Where(o => o.name == n[0] || PathOf(o).EndsWith("/" + n[0])).OrderBy(o => !o.activeInHierarchy)
+            .ElementAtOrDefault(n.Length > 1 ? int.Parse(n[1]) - 1 : 0) ?? throw new ArgumentException("no object " + name);
+    }
 
     static GameObject Player() => GameObject.FindGameObjectWithTag("Player") ?? throw new ArgumentException("no Player car");
 

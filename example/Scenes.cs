@@ -311,8 +311,8 @@ public static class Scenes
         touch.gearbox1 = Panel(ui, "ShiftUpButton");
         touch.gearbox2 = Panel(ui, "ShiftDownButton");
 
-        Dash dash = Add<Dash>(Go("Dash"));
-        Transform d = Panel(ui, "Dash").transform;
+        Dash dash = Add<Dash>(Panel(ui, "Dash"));
+        Transform d = dash.transform;
         (dash.speed, dash.power, dash.gear, dash.boost_value) = (Txt("speed", d), Txt("power", d), Txt("gear", d), Txt("boost", d));
         dash.power_band = (RectTransform)Ui("power_band", d).transform;
         dash.rpm_arrow = (RectTransform)Ui("rpm_arrow", d).transform;
@@ -356,11 +356,11 @@ public static class Scenes
 
     static DriftScore DriftUi(Transform ui)
     {
-        DriftScore score = Add<DriftScore>(Go("DriftScore"));
-        GameObject panel = Panel(ui, "Scoring");
+        GameObject panel = Panel(ui, "DriftScore");
+        DriftScore score = Add<DriftScore>(panel);
         score.scoring = Add<CanvasGroup>(panel);
         (score.now_score_text, score.combo_text, score.bonus_text) = (Txt("score", panel.transform), Txt("combo", panel.transform), Txt("bonus", panel.transform));
-        score.cash_text = Txt("cash", ui);
+        score.cash_text = Txt("cash", panel.transform);
         score.circle0 = (RectTransform)Ui("circle0", panel.transform).transform;
         score.circle1 = (RectTransform)Ui("circle1", panel.transform).transform;
         GameObject popup = Panel(ui, "Achievement");

@@ -320,6 +320,9 @@ public class Menu : MonoBehaviour {
 	 
 	 MainMenu.SetActive(MainMenuMode);
 	 TuningMenu.SetActive(TuningMode);
+	 EngineMenu.SetActive(EngineMode);
+	 EnginePartMenu.SetActive(EnginePartMode);
+	 WheelsMenu.SetActive(WheelsMode);
 	 PaintMenu.SetActive(PaintMode);
 	 LikeGameMenu.SetActive(LikeGameMode);
 	 TracksMenu.SetActive(TracksMode);

@@ -34,7 +34,7 @@ public class MysteryBoxItem : MonoBehaviour {
 			int rand = UnityEngine.Random.Range(0, categories.Length);
 			parts = Directory.GetDirectories(Application.dataPath + "/Resources/Parts/" + categories[rand]);
 			for(int z = 0; z < parts.Length; z++){
-				parts[z] = parts[z].Split('\\')[parts[z].Split('\\').Length-1];
+				parts[z] = parts[z].Split('/', '\\')[parts[z].Split('/', '\\').Length-1];
 			}
 			target_category = categories[rand];
 			target = parts[UnityEngine.Random.Range(0,parts.Length)];

@@ -37,7 +37,7 @@ namespace UnityEngine
 
     public class WheelCollider : Collider
     {
-        public float radius = 0.35f, motorTorque, brakeTorque, steerAngle, suspensionDistance = 0.3f;
+        public float radius = 0.3f, motorTorque, brakeTorque, steerAngle, suspensionDistance = 0.3f;
         public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { stiffness = 1 };
         public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { stiffness = 1 };
 
