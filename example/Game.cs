@@ -22,6 +22,7 @@ public static class Game
         while (!Directory.Exists(Path.Combine(dir, "src", "Resources"))) dir = Path.GetDirectoryName(dir);
         Application.dataPath = Path.Combine(dir, "src");
         Application.persistentDataPath = saveFolder;
+        Application.platform = RuntimePlatform.WindowsPlayer;
         Directory.CreateDirectory(saveFolder);
         PlayerPrefs.Load();
         Scenes.Register();

@@ -322,7 +322,7 @@ public static class Scenes
         Add<look_at_cam>(Go("Sign", null, true, 5, 20));
 
         GameObject spots = Go("CityItemSpots");
-        for (int i = 0; i < 12; i++) Go("Spot" + i, spots.transform, true, i % 2 == 0 ? -30 : 30, 25 * i);
+        for (int i = 0; i < 40; i++) Go("Spot" + i, spots.transform, true, i % 2 == 0 ? -30 : 30, 25 * i);
         CityItems items = Add<CityItems>(spots);
         GameObject cash = Pickup("CashItem");
         Add<CashItem>(cash).info = Info(cash);
