@@ -28,7 +28,6 @@ public enum PhotonTargets { Others }
 public class PhotonPlayer
 {
     public string name;
-    public override string ToString() => name;
 }
 
 public class PhotonStream { }

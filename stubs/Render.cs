@@ -17,7 +17,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1, pitch = 1;
         public int plays;
-        public bool isPlaying => plays > 0;
         public void Play() => plays++;
     }
 
@@ -80,7 +79,6 @@ namespace UnityEngine.Events
     {
         UnityAction listeners;
         public void AddListener(UnityAction call) => listeners += call;
-        public void Invoke() => listeners?.Invoke();
     }
 }
 

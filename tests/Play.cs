@@ -10,7 +10,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public abstract class Play
+public abstract class Play : IDisposable
 {
     protected readonly string Save = Path.Combine(Path.GetTempPath(), "drift-tests", Guid.NewGuid().ToString());
     protected string Out;
@@ -20,6 +20,8 @@ public abstract class Play
         UnityEngine.Random.InitState(3);
         Out = Game.Start(Save);
     }
+
+    public void Dispose() => Directory.Delete(Save, true);
 
     protected string Do(params string[] commands) => Out = string.Join("\n", commands.Select(Game.Run));
 
