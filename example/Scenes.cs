@@ -2,6 +2,7 @@
  * What the Unity scene files do: each builder creates a scene's objects and wires the fields
  * that its scripts are given, and no more. Engine runs the Awakes once a builder returns.
  */
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -126,7 +127,7 @@ public static class Scenes
         car.AutoGearBox = true;
         car.parts_categories = Categories;
         car.HP = new AnimationCurve(new Keyframe(0, 0.4f), new Keyframe(0.6f, 1), new Keyframe(1, 0.85f));
-        var rims = new System.Collections.Generic.List<MeshRenderer>();
+        var rims = new List<MeshRenderer>();
         foreach (string wheel in new[] { "FL", "FR", "RL", "RR" })
         {
             GameObject w = Go(wheel, o.transform, true, wheel[1] == 'L' ? -0.8f : 0.8f, wheel[0] == 'F' ? 1.3f : -1.3f);
@@ -167,8 +168,6 @@ public static class Scenes
         return Engine.Prefab(o);
     }
 
-    static GameObject Panel(Transform canvas, string name, bool active = true) => Ui(name, canvas, active);
-
     static void Garage()
     {
         GameObject[] cars = Cars();
@@ -195,23 +194,23 @@ public static class Scenes
         m.Yen_Text = Txt("Yen", ui);
         m.CarName = Txt("CarName", ui);
         m.CarPower = Txt("CarPower", ui);
-        m.Loading = Panel(ui, "Loading", false);
+        m.Loading = Ui("Loading", ui, false);
 
-        Transform team = Panel(ui, "Team").transform;
+        Transform team = Ui("Team", ui).transform;
         m.team_name = Txt("name", team);
         m.team_image = Img("icon", team);
         m.teams = new[] { "Red Devils", "Night Owls", "Blue Sharks" };
         m.team_icons = Sprites("red devils icon", "night owls icon", "blue sharks icon");
         m.team_price = new[] { 2000, 5000, 15000 };
-        m.TeamsMenu = Panel(ui, "TeamsMenu");
+        m.TeamsMenu = Ui("TeamsMenu", ui);
         foreach (string t in m.teams) Txt(t, m.TeamsMenu.transform, t);
 
-        m.MainMenu = Panel(ui, "MainMenu");
+        m.MainMenu = Ui("MainMenu", ui);
         m.MainMenuMode = true;
         m.menu_detail1 = Img("detail1", m.MainMenu.transform);
         m.menu_detail2 = Img("detail2", m.MainMenu.transform);
 
-        m.CarsMenu = Panel(ui, "CarsMenu");
+        m.CarsMenu = Ui("CarsMenu", ui);
         m.countries = new[] { "Japan", "Germany", "USA" };
         m.country_icons = Sprites("japan flag", "germany flag", "usa flag");
         m.country_name = Txt("country", m.CarsMenu.transform);
@@ -219,16 +218,16 @@ public static class Scenes
         m.car_price_text = Txt("price", m.CarsMenu.transform);
         m.buy_text = Txt("buy", m.CarsMenu.transform);
 
-        m.eShopMenu = Panel(ui, "eShopMenu");
+        m.eShopMenu = Ui("eShopMenu", ui);
         m.list_parent = Ui("List", m.eShopMenu.transform).transform;
         Item("Item", m.list_parent);
-        m.BuyDialog = Panel(ui, "BuyDialog", false);
+        m.BuyDialog = Ui("BuyDialog", ui, false);
         Txt("Text", m.BuyDialog.transform);
 
-        m.TracksMenu = Panel(ui, "TracksMenu");
+        m.TracksMenu = Ui("TracksMenu", ui);
         foreach (string track in new[] { "DriftTrack2", "DriftTrack2Night", "Race" }) Txt(track, m.TracksMenu.transform, track);
 
-        m.TuningMenu = Panel(ui, "TuningMenu");
+        m.TuningMenu = Ui("TuningMenu", ui);
         m.inv_grid = Ui("Inventory", m.TuningMenu.transform).transform;
         Transform slot = Item("Slot", m.inv_grid);
         Transform action = Ui("action", slot, false).transform;
@@ -239,12 +238,12 @@ public static class Scenes
         Txt("Text", Ui("car", slot, false).transform);
         Ui("cant_equip", slot, false);
 
-        m.EngineMenu = Panel(ui, "EngineMenu", false);
-        m.EnginePartMenu = Panel(ui, "EnginePartMenu", false);
+        m.EngineMenu = Ui("EngineMenu", ui, false);
+        m.EnginePartMenu = Ui("EnginePartMenu", ui, false);
         m.engine_price = Txt("price", Ui("Price", m.EnginePartMenu.transform).transform);
         m.upgrade_text = Txt("upgrade", m.EnginePartMenu.transform);
 
-        m.SetupMenu = Panel(ui, "SetupMenu");
+        m.SetupMenu = Ui("SetupMenu", ui);
         Slider[] gears = Enumerable.Range(1, 7).Select(i =>
         {
             Slider s = Add<Slider>(Ui("Gear" + i, m.SetupMenu.transform));
@@ -253,7 +252,7 @@ public static class Scenes
         }).ToArray();
         (m.gear1, m.gear2, m.gear3, m.gear4, m.gear5, m.gear6, m.gear7) = (gears[0], gears[1], gears[2], gears[3], gears[4], gears[5], gears[6]);
 
-        m.AuctionMenu = Panel(ui, "AuctionMenu");
+        m.AuctionMenu = Ui("AuctionMenu", ui);
         m.status_bid = Txt("bid", m.AuctionMenu.transform);
         m.bid_country = Txt("bidder", m.AuctionMenu.transform);
         m.bid_now_text = Txt("bid_now", m.AuctionMenu.transform);
@@ -261,14 +260,14 @@ public static class Scenes
         m.bid_countries = new[] { "Japan", "Germany", "USA", "Italy", "France" };
         (m.mybid_color, m.fakebid_color, m.warning_color) = (new Color(0, 1, 0), new Color(1, 1, 0), new Color(1, 0, 0));
 
-        m.WheelsMenu = Panel(ui, "WheelsMenu", false);
+        m.WheelsMenu = Ui("WheelsMenu", ui, false);
         m.wheels_price = Ui("Price", m.WheelsMenu.transform);
         Txt("Text", m.wheels_price.transform, "1200$");
-        m.PaintMenu = Panel(ui, "PaintMenu");
-        m.LikeGameMenu = Panel(ui, "LikeGameMenu");
-        m.SettingsMenu = Panel(ui, "SettingsMenu");
+        m.PaintMenu = Ui("PaintMenu", ui);
+        m.LikeGameMenu = Ui("LikeGameMenu", ui);
+        m.SettingsMenu = Ui("SettingsMenu", ui);
         m.player_name = Add<InputField>(Ui("PlayerName", m.SettingsMenu.transform));
-        m.ConsoleMenu = Panel(ui, "ConsoleMenu");
+        m.ConsoleMenu = Ui("ConsoleMenu", ui);
 
         m.WatchVideoButton = Ui("WatchVideoButton", ui, false);
         Add<WatchVideoButton>(m.WatchVideoButton).text = Txt("Text", m.WatchVideoButton.transform);
@@ -296,7 +295,7 @@ public static class Scenes
     static void Track(bool night, float snow)
     {
         GameObject[] cars = Cars();
-        Camera camera = MainCamera(0, -10);
+        MainCamera(0, -10);
         Spawn spawn = Add<Spawn>(Go("Spawn"));
         spawn.Cars = cars;
         spawn.Night = night;
@@ -305,13 +304,13 @@ public static class Scenes
 
         TouchControl touch = Add<TouchControl>(Go("TouchControl"));
         touch.cam_manager = Add<CamManager>(Go("CamManager"));
-        touch.PauseMenu = Panel(ui, "PauseMenu", false);
-        touch.Tilt_Controls = Panel(ui, "Tilt_Controls");
-        touch.Arrows_Controls = Panel(ui, "Arrows_Controls");
-        touch.gearbox1 = Panel(ui, "ShiftUpButton");
-        touch.gearbox2 = Panel(ui, "ShiftDownButton");
+        touch.PauseMenu = Ui("PauseMenu", ui, false);
+        touch.Tilt_Controls = Ui("Tilt_Controls", ui);
+        touch.Arrows_Controls = Ui("Arrows_Controls", ui);
+        touch.gearbox1 = Ui("ShiftUpButton", ui);
+        touch.gearbox2 = Ui("ShiftDownButton", ui);
 
-        Dash dash = Add<Dash>(Panel(ui, "Dash"));
+        Dash dash = Add<Dash>(Ui("Dash", ui));
         Transform d = dash.transform;
         (dash.speed, dash.power, dash.gear, dash.boost_value) = (Txt("speed", d), Txt("power", d), Txt("gear", d), Txt("boost", d));
         dash.power_band = (RectTransform)Ui("power_band", d).transform;
@@ -356,14 +355,14 @@ public static class Scenes
 
     static DriftScore DriftUi(Transform ui)
     {
-        GameObject panel = Panel(ui, "DriftScore");
+        GameObject panel = Ui("DriftScore", ui);
         DriftScore score = Add<DriftScore>(panel);
         score.scoring = Add<CanvasGroup>(panel);
         (score.now_score_text, score.combo_text, score.bonus_text) = (Txt("score", panel.transform), Txt("combo", panel.transform), Txt("bonus", panel.transform));
         score.cash_text = Txt("cash", panel.transform);
         score.circle0 = (RectTransform)Ui("circle0", panel.transform).transform;
         score.circle1 = (RectTransform)Ui("circle1", panel.transform).transform;
-        GameObject popup = Panel(ui, "Achievement");
+        GameObject popup = Ui("Achievement", ui);
         Add<CanvasGroup>(popup).alpha = 0;
         achievements a = score.Achievement = Add<achievements>(popup);
         a.names = new[] { "6 sec DRIFT", "10 sec DRIFT", "UNREAL DRIFT", "x100 COMBO DRIFT" };
