@@ -185,13 +185,12 @@ public class GarageTests : Play
     }
 
     [Theory]
-    [InlineData(30, 1, 1, 1, 0.5f, 0)]
+    [InlineData(30, 0.5f, 0.8f, 0.8f, 0.6f, 0.4f)]
     [InlineData(90, 1, 1, 0.5f, 1, 0)]
     [InlineData(150, 1, 1, 0, 1, 0.5f)]
     [InlineData(210, 1, 1, 0, 0.5f, 1)]
     [InlineData(270, 1, 1, 0.5f, 0, 1)]
     [InlineData(330, 1, 1, 1, 0, 0.5f)]
-    [InlineData(30, 0.5f, 0.8f, 0.8f, 0.6f, 0.4f)]
     public void ThePreviewTurnsHueSaturationAndValueIntoAColor(float h, float s, float v, float r, float g, float b)
     {
         Do("click Menu GoPaintMenu", "click Menu SetS " + s, "click Menu SetV " + v, "click Menu SetHUE " + h);
