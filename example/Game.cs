@@ -133,12 +133,9 @@ public static class Game
         throw new ArgumentException(o.name + " has no method " + method);
     }
 
-    static IEnumerable<GameObject> Tree(GameObject o) =>
-        new[] { o }.Concat(Enumerable.Range(0, o.transform.childCount).SelectMany(i => Tree(o.transform.GetChild(i).gameObject)));
-
     static IEnumerable<string> Show(GameObject o) =>
         new[] { PathOf(o) + (o.activeInHierarchy ? " is active" : " is inactive") }.Concat(
-            Tree(o).Where(x => Text(x) != null).Select(x => PathOf(x) + (x.activeInHierarchy ? "" : " (hidden)") + ": " + Text(x)));
+            Engine.Tree(o).Where(x => Text(x) != null).Select(x => PathOf(x) + (x.activeInHierarchy ? "" : " (hidden)") + ": " + Text(x)));
 
     static IEnumerable<string> Inspect(GameObject o) =>
         new[] { PathOf(o) + " at " + o.transform.position + " turned " + o.transform.eulerAngles + (o.activeInHierarchy ? "" : " (inactive)") }.Concat(

@@ -218,7 +218,8 @@ namespace UnityEngine
 
         static bool Alive(MonoBehaviour b) => !b.destroyed && b.awoken && b.enabled && b.gameObject.activeInHierarchy;
 
-        internal static IEnumerable<GameObject> Tree(GameObject root) =>
+        /// <summary>The object and all below it, parents first.</summary>
+        public static IEnumerable<GameObject> Tree(GameObject root) =>
             new[] { root }.Concat(root.transform.children.ToArray().SelectMany(c => Tree(c.gameObject)));
 
         internal static void Awaken(GameObject o)
