@@ -21,7 +21,7 @@ public static class Game
         string dir = AppContext.BaseDirectory;
         while (!Directory.Exists(Path.Combine(dir, "src", "Resources"))) dir = Path.GetDirectoryName(dir);
         Application.dataPath = Path.Combine(dir, "src");
-        Application.persistentDataPath = saveFolder;
+        Application.persistentDataPath = Path.GetFullPath(saveFolder);
         Application.platform = RuntimePlatform.WindowsPlayer;
         Directory.CreateDirectory(saveFolder);
         PlayerPrefs.Load();
@@ -39,6 +39,7 @@ public static class Game
         int frames = 1;
         try
         {
+            string rest = line.Trim()[w[0].Length..].Trim();
             switch (w[0])
             {
                 case "click": Click(Find(w[1]), w[2], w.Length > 3 ? w[3] : null); break;
@@ -51,7 +52,7 @@ public static class Game
                 case "scroll": Input.Scroll(Number(w[1])); break;
                 case "platform": Application.platform = Enum.Parse<RuntimePlatform>(w[1]); break;
                 case "touch":
-                    foreach (MonoBehaviour b in Find(w[1]).GetComponents<MonoBehaviour>())
+                    foreach (MonoBehaviour b in Find(rest).GetComponents<MonoBehaviour>())
                         Engine.Send(b, "OnTriggerEnter", Player().GetComponent<BoxCollider>());
                     break;
                 case "crash":
@@ -64,8 +65,8 @@ public static class Game
                     break;
                 case "join": output.Add(PhotonNetwork.Join(w[1]) != null ? w[1] + " joined the room" : "not in a room"); break;
                 case "full": PhotonNetwork.full = true; output.Add("the server is full"); break;
-                case "show": output.AddRange(Show(Find(w[1]))); break;
-                case "inspect": output.AddRange(Inspect(Find(w[1]))); break;
+                case "show": output.AddRange(Show(Find(rest))); break;
+                case "inspect": output.AddRange(Inspect(Find(rest))); break;
                 case "prefs": output.AddRange(PlayerPrefs.All.Select(p => p.Key + " = " + Format(p.Value))); break;
                 default: throw new ArgumentException("unknown command " + w[0]);
             }
@@ -107,11 +108,11 @@ public static class Game
 
     static string PathOf(GameObject o) => o.transform.parent == null ? o.name : PathOf(o.transform.parent.gameObject) + "/" + o.name;
 
-    /// <summary>The object of that name or path end ("CarsMenu/price"), the active first; "name#2" is the second.</summary>
+    /// <summary>The object of that name, path or path end ("CarsMenu/price"), the active first; "name#2" is the second.</summary>
     public static GameObject Find(string name)
     {
         string[] n = name.Split('#');
-        return Engine.Objects.Where(o => o.name == n[0] || PathOf(o).EndsWith("/" + n[0])).OrderBy(o => !o.activeInHierarchy)
+        return Engine.Objects.Where(o => o.name == n[0] || PathOf(o) == n[0] || PathOf(o).EndsWith("/" + n[0])).OrderBy(o => !o.activeInHierarchy)
             .ElementAtOrDefault(n.Length > 1 ? int.Parse(n[1]) - 1 : 0) ?? throw new ArgumentException("no object " + name);
     }
 
@@ -146,5 +147,8 @@ public static class Game
     static string Format(object v) =>
         v is UnityEngine.Object o ? (o == null ? "null" : o.name)
         : v is Array a ? "[" + string.Join(", ", a.Cast<object>().Select(Format)) + "]"
-        : v == null ? "null" : Convert.ToString(v, CultureInfo.InvariantCulture);
+        : v == null ? "null"
+        : v.GetType().Assembly == typeof(Vector3).Assembly && v.ToString() == v.GetType().ToString()
+            ? "{ " + string.Join(", ", v.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => f.Name + " = " + Format(f.GetValue(v)))) + " }"
+        : Convert.ToString(v, CultureInfo.InvariantCulture);
 }
