@@ -1093,7 +1093,7 @@ public class Car : MonoBehaviour {
     {
         if (isMine) {
             netview.RPC("SendCarInfo", player,
-            new Vector3(PlayerPrefs.GetFloat(gameObject.name + "BodyColorR"), PlayerPrefs.GetFloat(gameObject.name + "BodyColorG"), PlayerPrefs.GetFloat(gameObject.name + "BodyColorB")),
+            new Vector3(BodyColor.r, BodyColor.g, BodyColor.b),
             new Vector3(PlayerPrefs.GetFloat(gameObject.name + "RimsColorR"), PlayerPrefs.GetFloat(gameObject.name + "RimsColorG"), PlayerPrefs.GetFloat(gameObject.name + "RimsColorB")),
             curent_drop, current_rims, current_exhaust, current_misc);
             netview.RPC("SendPlayerInfo", player, PlayerPrefs.GetString("PlayerName"));
@@ -1102,7 +1102,7 @@ public class Car : MonoBehaviour {
 
 
     void Update () {
-        if (!AI)
+        if (!AI && isMine)
         {
             if (Input.GetKeyDown(KeyCode.LeftShift))
             {

@@ -374,6 +374,10 @@ public class Menu : MonoBehaviour {
 	   MyBid = false;
 	   bid_timer = 0;
 	   
+	   PlayerPrefs.SetInt("Cash", PlayerPrefs.GetInt("Cash")-current_bid);
+	   PlayerPrefs.SetInt(car.name, 1);
+	   Bank.text = PlayerPrefs.GetInt("Cash")+"$";
+	   
 	   GoBack ();
 	  
 	  }
@@ -583,7 +587,7 @@ public class Menu : MonoBehaviour {
 	
 	public void Bid(int bid) {
 	
-	 if(MyBid == false) {
+	 if(MyBid == false && PlayerPrefs.GetInt("Cash") >= current_bid+bid) {
 	
 	 MyBid = true;
 	 bid_timer = 0;
@@ -1047,6 +1051,7 @@ public class Menu : MonoBehaviour {
 	 int c = int.Parse(info.Split('/')[1]);
 	
 	 PlayerPrefs.SetInt("Cash", PlayerPrefs.GetInt("Cash")+c);
+	 string equipped = PlayerPrefs.GetString("slot_car_equipped"+i);
 	
 	  for(int j = i; j < parts_list.Length; j++) {
 	 
@@ -1055,10 +1060,12 @@ public class Menu : MonoBehaviour {
 	   if(PlayerPrefs.GetString("slot"+(j+1)).Length > 0) {
 	  
 	    PlayerPrefs.SetString("slot"+j, PlayerPrefs.GetString("slot"+(j+1)));
+	    PlayerPrefs.SetString("slot_car_equipped"+j, PlayerPrefs.GetString("slot_car_equipped"+(j+1)));
         
 	   } else  {
 	  
 	    PlayerPrefs.SetString("slot"+j, string.Empty);
+	    PlayerPrefs.SetString("slot_car_equipped"+j, string.Empty);
         
 	    j = 100;
 	  
@@ -1068,9 +1075,8 @@ public class Menu : MonoBehaviour {
 	 }	 
 	 
 	 string p = parts_list[i].Split('/')[0];
-	 if(PlayerPrefs.GetString("slot_car_equipped"+i) != null && PlayerPrefs.GetString("slot_car_equipped"+i).Length > 0 && PlayerPrefs.GetString("slot_car_equipped"+i) == car.name) {
+	 if(equipped != null && equipped.Length > 0 && equipped == car.name) {
 	 
-	    PlayerPrefs.SetString("slot_car_equipped"+i, string.Empty);
 	    PlayerPrefs.SetString(car.name+p, string.Empty);
 	 
 	 }
@@ -1699,8 +1705,9 @@ public class Menu : MonoBehaviour {
 	  GarageVisual.SetActive(true);
 	  AuctionVisual.SetActive(false);
 	 
-      if(c != PlayerPrefs.GetInt("Car")) {
+      if(c != PlayerPrefs.GetInt("Car") || car.GetComponent<Car>().random_car) {
 	  
+	   AuctionMode = false;
 	   SpawnCar (PlayerPrefs.GetInt("Car"));
 	  
 	  }

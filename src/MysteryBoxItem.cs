@@ -1,9 +1,9 @@
 /*
- * Gives the Player a random reward when they touch the box. Start reads the subfolder names under
- * Resources/Parts as categories. It then picks either a car from cars or a random part folder
- * within a random category. FixedUpdate turns the box toward the camera and fades its tint in
- * while active and out once collected. GetPrize saves the reward to PlayerPrefs and destroys the
- * box and its text 3 seconds later.
+ * Gives the Player a random reward when they touch the box. Start reads the part categories of
+ * the Player's car, which holds each category's parts after its stock one. It then picks either a
+ * car from cars or a random part within a random category. FixedUpdate turns the box toward the
+ * camera and fades its tint in while active and out once collected. GetPrize saves the reward to
+ * PlayerPrefs and destroys the box and its text 3 seconds later.
  */
 using UnityEngine;
 using System;
@@ -20,9 +20,10 @@ public class MysteryBoxItem : MonoBehaviour {
 	public TextMesh info;
 	// Use this for initialization
 	void Start () {
-		categories = Directory.GetDirectories(Application.dataPath + "/Resources/Parts/");
+		Car car = GameObject.FindGameObjectWithTag("Player").GetComponent<Car>();
+		categories = car.parts_categories;
 		for(int i = 0; i < categories.Length; i++){
-			// Keeps only the text after the last '/', so each full path becomes a folder name.
+			// Keeps only the text after the last '/'.
 			categories[i] = categories[i].Split('/')[categories[i].Split('/').Length-1];
 		}
 		// The integer Random.Range excludes its maximum, so this draws 0 to 9 and gives a car one
@@ -32,9 +33,10 @@ public class MysteryBoxItem : MonoBehaviour {
 			NewCar = true;
 		}else{
 			int rand = UnityEngine.Random.Range(0, categories.Length);
-			parts = Directory.GetDirectories(Application.dataPath + "/Resources/Parts/" + categories[rand]);
+			Transform category = car.transform.Find(categories[rand]);
+			parts = new string[category.childCount-1];
 			for(int z = 0; z < parts.Length; z++){
-				parts[z] = parts[z].Split('/', '\\')[parts[z].Split('/', '\\').Length-1];
+				parts[z] = category.GetChild(z+1).name;
 			}
 			target_category = categories[rand];
 			target = parts[UnityEngine.Random.Range(0,parts.Length)];

@@ -1,8 +1,8 @@
 /*
  * Captures the screen to a PNG under persistentDataPath and opens the Android share sheet for it.
  * The share sheet carries the image, a subject, a message and the GooglePlayLink value. The public
- * entry point starts the capture coroutine, which waits for the frame to finish and then hands the
- * file path to the sharing coroutine.
+ * entry point starts the capture coroutine, which waits for the frame to finish, and once the
+ * capture is written hands the file path to the sharing coroutine.
  */
 using UnityEngine;
 using System.Collections;
@@ -28,7 +28,10 @@ public class Share_Screenshot : MonoBehaviour
 		Directory.CreateDirectory (Application.persistentDataPath + "/ScreenShots");
 		// The file name never changes, so each capture replaces the one before.
 		path = Application.persistentDataPath + "/ScreenShots/" + "temp_screenshot"+".png";	
+		File.Delete(path);
 		Application.CaptureScreenshot(path);
+		// The capture is written later, so the share waits for the new file.
+		while(!File.Exists(path)) yield return null;
 		StartCoroutine(shareScreenshot(path));	
 	}
 	

@@ -183,6 +183,7 @@ namespace UnityEngine
             foreach (MonoBehaviour b in Live()) if (b.started && Alive(b)) Send(b, "Update");
             Resume(false);
             Resume(true);
+            Application.WriteCaptures();
             foreach (var d in destroys.Where(d => d.time <= Time.time + 0.001f).ToArray()) { destroys.Remove(d); DestroyNow(d.obj); }
             if (pendingLevel != null) { string level = pendingLevel; pendingLevel = null; Load(level); }
             Input.EndFrame();

@@ -103,10 +103,13 @@ public class GarageTests : Play
         Assert.Equal((0, ""), (Player.THP, PlayerPrefs.GetString("slot_car_equipped0")));
 
         int cash = Cash;
-        Do("click Menu SellPart 1/900");
+        Do("click Menu EquipPart Misc/Spoiler/2", "click Menu SellPart 1/900");
         Assert.Equal(cash + 900, Cash);
         Assert.Equal(("Exhaust/SportExhaust", "Misc/Spoiler", ""), (PlayerPrefs.GetString("slot0"), PlayerPrefs.GetString("slot1"), PlayerPrefs.GetString("slot2")));
+        Assert.Equal(("Coupe(Clone)", ""), (PlayerPrefs.GetString("slot_car_equipped1"), PlayerPrefs.GetString("slot_car_equipped2")));
         Assert.Equal(3, grid.childCount);
+        Do("click Menu SellPart 1/300");
+        Assert.Equal(("", ""), (PlayerPrefs.GetString("slot_car_equipped1"), PlayerPrefs.GetString("Coupe(Clone)Misc")));
     }
 
     [Fact]
@@ -201,8 +204,9 @@ public class GarageTests : Play
     [Fact]
     public void AuctionsCostAYenRivalsBidAndARoundEndsOnThePlayersBid()
     {
-        Do("click Menu GoAuctions");
+        Do("click Menu GoAuctions", "click Menu Bid 12000");
         Assert.Equal((9, "9¥", "Starting bid"), (PlayerPrefs.GetInt("Yen"), Text("Yen"), Text("bidder")));
+        PlayerPrefs.SetInt("Cash", 100000);
         Assert.True(Shown("AuctionMenu") && Shown("AuctionVisual") && !Shown("GarageVisual"));
         Assert.True(Player.random_car);
         Assert.Equal(Menu.current_bid + "$", Text("AuctionMenu/bid"));
@@ -218,9 +222,12 @@ public class GarageTests : Play
         Do("step 210");
         Assert.NotEqual(car, Menu.car);
         while (Menu.total_bids > 0) Do("step 10");
+        (string won, int cash) = (Menu.car.name, Cash - Menu.current_bid - 250);
         Do("click Menu Bid 250", "step 202");
         Assert.False(Menu.AuctionMode);
         Assert.True(Shown("MainMenu") && Shown("GarageVisual"));
+        Assert.Equal((cash, cash + "$", 1), (Cash, Text("Bank"), PlayerPrefs.GetInt(won)));
+        Assert.Equal(("COUPE", false), (Text("CarName"), Player.random_car));
 
         for (int i = 0; i < 9; i++) Do("click Menu GoAuctions", "click Menu GoBack");
         Do("click Menu GoAuctions");
@@ -352,9 +359,12 @@ public class GarageTests : Play
     [Fact]
     public void TheShareButtonSavesTheScreenAndSendsItWithTheLink()
     {
-        Do("click Share_Screenshot takeScreenShotAndShare");
         string file = Path.Combine(Save, "ScreenShots", "temp_screenshot.png");
+        Do("click Share_Screenshot takeScreenShotAndShare", "step");
+        Do("click Share_Screenshot takeScreenShotAndShare");
         Assert.True(File.Exists(file));
+        Assert.DoesNotContain("startActivity", Out);
+        Do("step");
         Assert.Contains("startActivity android.content.Intent { setAction(ACTION_SEND); putExtra(EXTRA_STREAM, android.net.Uri.parse(file://" + file + ")); "
             + "putExtra(EXTRA_TEXT, Check this game!Get it for FREE!\nhttps://example.com/store); putExtra(EXTRA_SUBJECT, Share Screenshot!); setType(image/png) }", Out);
     }

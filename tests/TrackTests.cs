@@ -205,6 +205,11 @@ public class TrackTests : Play
         Assert.Equal(box.target_category + "/" + box.target, PlayerPrefs.GetString("slot0"));
         Assert.NotNull(Resources.Load<GameObject>("Parts/" + PlayerPrefs.GetString("slot0") + "/info"));
         Assert.Equal(box.target + " " + box.target_category + "!", box.info.text);
+
+        Application.dataPath = Save; // as in a built player, no Resources folder on disk
+        var built = Object.Instantiate(Get<CityItems>("CityItemSpots").items[1], Vector3.zero, Quaternion.identity).GetComponent<MysteryBoxItem>();
+        Do("step");
+        Assert.Contains(built.target, built.NewCar ? built.cars : built.parts);
     }
 
     [Fact]
