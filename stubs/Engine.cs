@@ -152,7 +152,7 @@ namespace UnityEngine
             foreach (GameObject o in objects.ToArray()) DestroyNow(o);
             routines.Clear(); destroys.Clear(); Events.Clear();
             pendingLevel = null; quit = false; Time.frames = 0;
-            PlayerPrefs.DeleteAll(); Input.Reset(); Resources.Clear(); PhotonNetwork.Reset();
+            PlayerPrefs.DeleteAll(); Input.Reset(); Resources.Clear(); PhotonNetwork.Reset(); Application.captures.Clear();
         }
 
         /// <summary>Marks a built object as an asset: it leaves the scene and never runs.</summary>
