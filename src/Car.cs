@@ -1075,16 +1075,16 @@ public class Car : MonoBehaviour {
 
     public void SetAPart(string Category, int index)
     {
-        Transform cain_transform = transform.Find(Category);
-        for (int i = 0; i < cain_transform.childCount; i++)
+        Transform category_transform = transform.Find(Category);
+        for (int i = 0; i < category_transform.childCount; i++)
         {
             if (i == index)
             {
-                cain_transform.GetChild(i).gameObject.SetActive(true);
+                category_transform.GetChild(i).gameObject.SetActive(true);
             }
             else
             {
-                cain_transform.GetChild(i).gameObject.SetActive(false);
+                category_transform.GetChild(i).gameObject.SetActive(false);
             }
         }
     }
