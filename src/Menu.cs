@@ -159,9 +159,9 @@ public class Menu : MonoBehaviour {
 	
 	public string code;
 	
-	public void SetCode(string cco) {
+	public void SetCode(string value) {
 	
-		code = cco;
+		code = value;
 	
 	}
 	
@@ -992,9 +992,9 @@ public class Menu : MonoBehaviour {
 	  
 	    obj.GetComponent<Button>().onClick.AddListener(()=>ActionPart(target_slot_action));
 		
-		string target_part_info = parts_list[i]+"/"+i;
+		string equip_info = parts_list[i]+"/"+i;
 		
-		obj.transform.Find("action/install").GetComponent<Button>().onClick.AddListener(()=>EquipPart(target_part_info));
+		obj.transform.Find("action/install").GetComponent<Button>().onClick.AddListener(()=>EquipPart(equip_info));
 		
 		string sell_info = i+"/"+(part_data.price/2f).ToString("F0");
 		
@@ -1048,9 +1048,9 @@ public class Menu : MonoBehaviour {
 	public void SellPart (string info) {
 	
 	 int i = int.Parse(info.Split('/')[0]);
-	 int c = int.Parse(info.Split('/')[1]);
+	 int price = int.Parse(info.Split('/')[1]);
 	
-	 PlayerPrefs.SetInt("Cash", PlayerPrefs.GetInt("Cash")+c);
+	 PlayerPrefs.SetInt("Cash", PlayerPrefs.GetInt("Cash")+price);
 	 string equipped = PlayerPrefs.GetString("slot_car_equipped"+i);
 	
 	  for(int j = i; j < parts_list.Length; j++) {
@@ -1559,7 +1559,7 @@ public class Menu : MonoBehaviour {
 
 	public void PreviewColor () {
 
-  	  Color spawnedLight = Color.clear;
+  	  Color preview_color = Color.clear;
 	
 	  if(h >= 0 && h <= 60) {
 	  
@@ -1567,7 +1567,7 @@ public class Menu : MonoBehaviour {
 	  float g = h / 60;	  
 	  float b = 0;
 
-	  spawnedLight = new Color (r, g, b);
+	  preview_color = new Color (r, g, b);
 	    
 	  }
 	  
@@ -1577,7 +1577,7 @@ public class Menu : MonoBehaviour {
 	  float g = 1;	  
 	  float b = 0;
 
-	  spawnedLight = new Color (r, g, b);
+	  preview_color = new Color (r, g, b);
 	    
 	  }
 	  
@@ -1587,7 +1587,7 @@ public class Menu : MonoBehaviour {
 	  float g = 1;	  
 	  float b = ((h-120)/60);
 
-	  spawnedLight = new Color (r, g, b);
+	  preview_color = new Color (r, g, b);
 	    
 	  }	
 	  
@@ -1597,7 +1597,7 @@ public class Menu : MonoBehaviour {
 	  float g = 1-((h-180)/60);	  
 	  float b = 1;
 
-	  spawnedLight = new Color (r, g, b);
+	  preview_color = new Color (r, g, b);
 	    
 	  }	
 	  
@@ -1607,7 +1607,7 @@ public class Menu : MonoBehaviour {
 	  float g = 0;	  
 	  float b = 1;
 
-	  spawnedLight = new Color (r, g, b);
+	  preview_color = new Color (r, g, b);
 	    
 	  }	
 	  
@@ -1617,22 +1617,22 @@ public class Menu : MonoBehaviour {
 	  float g = 0;	  
 	  float b = 1-((h-300)/60);
 
-	  spawnedLight = new Color (r, g, b);
+	  preview_color = new Color (r, g, b);
 	    
 	  }	
 	  
-	  spawnedLight.r *= v;
-	  spawnedLight.g *= v;
-	  spawnedLight.b *= v;
+	  preview_color.r *= v;
+	  preview_color.g *= v;
+	  preview_color.b *= v;
 	  
-	  spawnedLight.r += (v - spawnedLight.r)*(1-s);
-	  spawnedLight.g += (v - spawnedLight.g)*(1-s);
-	  spawnedLight.b += (v - spawnedLight.b)*(1-s);
+	  preview_color.r += (v - preview_color.r)*(1-s);
+	  preview_color.g += (v - preview_color.g)*(1-s);
+	  preview_color.b += (v - preview_color.b)*(1-s);
 	  
 	  
 	  if(paint_part == "Body") {
 	 
-	    car.GetComponent<Car>().SetBodyColor (spawnedLight);
+	    car.GetComponent<Car>().SetBodyColor (preview_color);
 	 
 	  } else {
 	  
@@ -1643,7 +1643,7 @@ public class Menu : MonoBehaviour {
 	  
 	  if(paint_part == "Rims") {
 	 
-	    car.GetComponent<Car>().SetRimsColor (spawnedLight);
+	    car.GetComponent<Car>().SetRimsColor (preview_color);
 	 
 	  } else {
 	  
