@@ -441,7 +441,7 @@ public class Car : MonoBehaviour {
     [PunRPC]
     void SendPlayerInfo(string name)
     {
-        GameObject tmp = Instantiate(player_info, transform.position, transform.rotation) as GameObject;
+        GameObject tmp = Instantiate(player_info, transform.position, transform.rotation);
         tmp.transform.parent = transform;
         tmp.transform.Find("name").GetComponent<TextMesh>().text = name;
     }
@@ -862,7 +862,7 @@ public class Car : MonoBehaviour {
                 }
                 if (navi == null)
                 {                    
-                    navi = (Instantiate(GameObject.Find("AI_Navi"), GameObject.Find("AI_Navi").transform.position, Quaternion.identity) as GameObject).GetComponent<UnityEngine.AI.NavMeshAgent>();
+                    navi = Instantiate(GameObject.Find("AI_Navi"), GameObject.Find("AI_Navi").transform.position, Quaternion.identity).GetComponent<UnityEngine.AI.NavMeshAgent>();
                 }
                 else
                 {

@@ -201,7 +201,7 @@ public class Menu : MonoBehaviour {
 	if (car != null)
 		DestroyImmediate(car);
 
-	 car = Instantiate(Cars[c], spawn.position, spawn.rotation) as GameObject;
+	 car = Instantiate(Cars[c], spawn.position, spawn.rotation);
 	 
 	 if(AuctionMode)
 	  car.GetComponent<Car> ().random_car = true;
@@ -237,7 +237,7 @@ public class Menu : MonoBehaviour {
 	 
 	 if(FindObjectOfType<random_song>() == null) {
 	 
-	    GameObject m = Instantiate(music, Vector3.zero, Quaternion.identity) as GameObject;
+	    GameObject m = Instantiate(music, Vector3.zero, Quaternion.identity);
 		DontDestroyOnLoad(m);
 		
 	 }
@@ -358,7 +358,7 @@ public class Menu : MonoBehaviour {
 	   
 	   SpawnCar(Random.Range(0, Cars.Length));
 	   
-	   starting_bid = (int)((car.GetComponent<Car> ().Price)/350)*100+Random.Range(4, 20)*100;
+	   starting_bid = (car.GetComponent<Car> ().Price/350)*100+Random.Range(4, 20)*100;
 	   current_bid = starting_bid;
 	   
 	   status_bid.text = current_bid+"$";
@@ -560,7 +560,7 @@ public class Menu : MonoBehaviour {
 	 
 	 SpawnCar(Random.Range(0, Cars.Length));
 	 
-	 starting_bid = (int)((car.GetComponent<Car> ().Price)/350)*100+Random.Range(4, 20)*100;
+	 starting_bid = (car.GetComponent<Car> ().Price/350)*100+Random.Range(4, 20)*100;
 	 current_bid = starting_bid;
 	 next_bid = current_bid+250;
 	 
@@ -791,7 +791,7 @@ public class Menu : MonoBehaviour {
 
       parts_list[i] = car.transform.Find(category).GetChild(i+1).name;
   
-      GameObject obj = Instantiate(list_parent.GetChild(0).gameObject, Vector3.zero, Quaternion.identity) as  GameObject;	 
+      GameObject obj = Instantiate(list_parent.GetChild(0).gameObject, Vector3.zero, Quaternion.identity);	 
       obj.transform.SetParent(list_parent);
       obj.transform.localScale = new Vector3(1,1,1);
       obj.GetComponent<RectTransform>().localPosition = Vector3.zero;
@@ -935,7 +935,7 @@ public class Menu : MonoBehaviour {
 		string n = parts_list[i].Split('/')[1];
 		string p = parts_list[i].Split('/')[0];
   
-		GameObject obj = Instantiate(inv_grid.GetChild(0).gameObject, Vector3.zero, Quaternion.identity) as  GameObject;	 
+		GameObject obj = Instantiate(inv_grid.GetChild(0).gameObject, Vector3.zero, Quaternion.identity);	 
         obj.transform.SetParent(inv_grid);
         obj.transform.localScale = new Vector3(1,1,1);
         obj.GetComponent<RectTransform>().localPosition = Vector3.zero;

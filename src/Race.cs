@@ -29,8 +29,8 @@ public class Race : MonoBehaviour {
 		}else{
 			rand2 = 0;
 		}
-		player = Instantiate(CarPrefab, spawns[rand].position, spawns[rand].rotation) as GameObject;
-		bot = Instantiate(CarPrefab, spawns[rand2].position, spawns[rand2].rotation) as GameObject;
+		player = Instantiate(CarPrefab, spawns[rand].position, spawns[rand].rotation);
+		bot = Instantiate(CarPrefab, spawns[rand2].position, spawns[rand2].rotation);
 		player.GetComponent<Car> ().WaitMode = true;
 		bot.GetComponent<Car> ().WaitMode = true;
 		bot.GetComponent<Car>().AI = true;

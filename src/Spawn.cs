@@ -17,7 +17,7 @@ public class Spawn : MonoBehaviour {
 
 	public void SpawnCar(int c){
 		if (!PhotonNetwork.connected) {
-			car = Instantiate (Cars [c], this.transform.position, this.transform.rotation) as GameObject;
+			car = Instantiate (Cars [c], this.transform.position, this.transform.rotation);
 		} else {
 			car = PhotonNetwork.Instantiate (Cars [c].name, this.transform.position, this.transform.rotation, 1);
 		}
