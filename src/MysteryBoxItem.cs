@@ -7,7 +7,6 @@
  */
 using UnityEngine;
 using System;
-using System.IO;
 public class MysteryBoxItem : MonoBehaviour {
 
 	public string[] categories;

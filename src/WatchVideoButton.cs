@@ -9,15 +9,15 @@ public class WatchVideoButton : MonoBehaviour {
 
 	public Text text;
 	private float timer;
-	private bool combine;
+	private bool show_watch_video;
 	// Update is called once per frame
 	void FixedUpdate () {
 		if (timer > 0) {
 			timer -= 0.02f;
 		} else {
 			timer = 2;
-			combine = !combine;
-			if(combine){
+			show_watch_video = !show_watch_video;
+			if(show_watch_video){
 				text.text = "WATCH VIDEO";
 			}else{
 				text.text = "GET FREE 500$";
