@@ -376,7 +376,6 @@ public class Menu : MonoBehaviour {
 	   
 	   PlayerPrefs.SetInt("Cash", PlayerPrefs.GetInt("Cash")-current_bid);
 	   PlayerPrefs.SetInt(car.name, 1);
-	   Bank.text = PlayerPrefs.GetInt("Cash")+"$";
 	   
 	   GoBack ();
 	  
@@ -1704,16 +1703,15 @@ public class Menu : MonoBehaviour {
 	 
 	  GarageVisual.SetActive(true);
 	  AuctionVisual.SetActive(false);
+	  AuctionMode = false;
 	 
       if(c != PlayerPrefs.GetInt("Car") || car.GetComponent<Car>().random_car) {
 	  
-	   AuctionMode = false;
 	   SpawnCar (PlayerPrefs.GetInt("Car"));
 	  
 	  }
 
 	  MainMenuMode = true;
-	  AuctionMode = false;
 	 
 	 }
 	
